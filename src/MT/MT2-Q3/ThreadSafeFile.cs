@@ -76,7 +76,7 @@ namespace MT2_Q3
         {
             lock (locker_)
             {
-                fs_.Write(block, 0, System.Linq.Enumerable.Count(block));
+                fs_.Write(block, 0, block.Length);
             }
         }
         //----< close file after being read or written >-----------------
